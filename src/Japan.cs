@@ -32,13 +32,13 @@ internal static class Japan
 
     private static readonly HashSet<string> Logged = [];
 
-    internal static void W(string line) => Console.WriteLine("[CivJapan] " + line);
+    internal static void Log(string line) => Console.WriteLine("[CivJapan] " + line);
 
     internal static void Once(string key, string line)
     {
         if (Logged.Add(key))
         {
-            W(line);
+            Log(line);
         }
     }
 

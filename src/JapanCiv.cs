@@ -64,13 +64,13 @@ internal static class JapanCiv
         // the AI's build orders, when the data has them
         if (File.Exists(Japan.BuildOrdersFile))
         {
-            Japan.W(MelsaNex.ModCore.ModCore.Civilizations
+            Japan.Log(MelsaNex.ModCore.ModCore.Civilizations
                 .AddBuildOrders(Civ.Id, File.ReadAllText(Japan.BuildOrdersFile)) + " AI build orders read");
         }
 
         // The prefab copies are made later in Build, not during registration.
         MelsaNex.ModCore.ModCore.Civilizations.WhenGameDataLoaded(Build);
-        Japan.W("'" + name + "' registered as civilization " + Civ.Id + " (key " + Japan.CivKey
+        Japan.Log("'" + name + "' registered as civilization " + Civ.Id + " (key " + Japan.CivKey
             + ", looks like " + Japan.CivEnum + ")");
     }
 
@@ -104,7 +104,7 @@ internal static class JapanCiv
         Il2CppArrayBase<SkinRegistry> registries = Resources.FindObjectsOfTypeAll<SkinRegistry>();
         if (registries.Length == 0)
         {
-            Japan.W("no skin registry");
+            Japan.Log("no skin registry");
             return;
         }
         var skins = new PlayerSkins((Civilization)Japan.CivId, registries[0]);
@@ -138,7 +138,7 @@ internal static class JapanCiv
         Il2CppArrayBase<BuildingTypes> asset = Resources.FindObjectsOfTypeAll<BuildingTypes>();
         if (asset.Length == 0)
         {
-            Japan.W("no BuildingTypes asset");
+            Japan.Log("no BuildingTypes asset");
             return;
         }
         foreach (BuildingType type in asset[0].Types)
@@ -189,7 +189,7 @@ internal static class JapanCiv
             }
             catch (Exception e)
             {
-                Japan.W("building " + type.name + " FAIL (keeps the look-alike's): " + e.Message);
+                Japan.Log("building " + type.name + " FAIL (keeps the look-alike's): " + e.Message);
             }
         }
 
@@ -225,7 +225,7 @@ internal static class JapanCiv
             }
             catch (Exception e)
             {
-                Japan.W("unit " + type + " FAIL (keeps the look-alike's): " + e.Message);
+                Japan.Log("unit " + type + " FAIL (keeps the look-alike's): " + e.Message);
             }
         }
 
@@ -242,14 +242,14 @@ internal static class JapanCiv
         }
         catch (Exception e)
         {
-            Japan.W("ship FAIL " + e.Message);
+            Japan.Log("ship FAIL " + e.Message);
         }
 
         RenderPictures(picture);
 
         // These counts do not cover the pictures; RenderPictures reports those when its last set
         // comes back.
-        Japan.W(buildings + " buildings, " + units + " units, ship, "
+        Japan.Log(buildings + " buildings, " + units + " units, ship, "
             + ragdolls.Count + " ragdolls copied; " + (int)(DateTime.Now - start).TotalMilliseconds + " ms");
     }
 
@@ -326,7 +326,7 @@ internal static class JapanCiv
                         // The key is a hash of every set's cache key in list order, so the sheet's
                         // key changes whenever any of those cache keys changes.
                         int textsheet = TextSprites.AddLike(Civ.Name + " Text", texts, StableHash(sizes.ToString()));
-                        Japan.W(list.Count + " picture sets taken in the game, " + textsheet + " text pictures");
+                        Japan.Log(list.Count + " picture sets taken in the game, " + textsheet + " text pictures");
                     }
                 });
         }
