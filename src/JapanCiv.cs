@@ -134,14 +134,14 @@ internal static class JapanCiv
         var built = new Dictionary<IntPtr, BuildingVisual>();
 
         // the sprite sets taken off the look-alike, rendered again for the copies
-        var picture = new List<Picture>();
-        Il2CppArrayBase<BuildingTypes> asset = Resources.FindObjectsOfTypeAll<BuildingTypes>();
-        if (asset.Length == 0)
+        var pictures = new List<Picture>();
+        Il2CppArrayBase<BuildingTypes> assets = Resources.FindObjectsOfTypeAll<BuildingTypes>();
+        if (assets.Length == 0)
         {
             Japan.Log("no BuildingTypes asset");
             return;
         }
-        foreach (BuildingType type in asset[0].Types)
+        foreach (BuildingType type in assets[0].Types)
         {
             if (type is null)
             {
@@ -179,7 +179,7 @@ internal static class JapanCiv
                     // a building without its own model keeps the look-alike's sprites
                     if (HasModel(look))
                     {
-                        picture.Add(new Picture(look.icons, copy.gameObject,
+                        pictures.Add(new Picture(look.icons, copy.gameObject,
                             sprites => { target.icons = sprites; }, false));
                     }
                 }
@@ -218,7 +218,7 @@ internal static class JapanCiv
                 if (Japan.ModelMap.ContainsKey(Swapper.Kebab(type.ToString()) + suffix))
                 {
                     UnitVisual target = copy;
-                    picture.Add(new Picture(look.icons, copy.gameObject, sprites => { target.icons = sprites; }, true));
+                    pictures.Add(new Picture(look.icons, copy.gameObject, sprites => { target.icons = sprites; }, true));
                 }
                 Civ.Skins.Unit((int)type, copy);
                 units++;
@@ -245,7 +245,7 @@ internal static class JapanCiv
             Japan.Log("ship FAIL " + e.Message);
         }
 
-        RenderPictures(picture);
+        RenderPictures(pictures);
 
         // These counts do not cover the pictures; RenderPictures reports those when its last set
         // comes back.
@@ -299,34 +299,34 @@ internal static class JapanCiv
                     // Slots past the rendered count, and slots whose original is null, keep the
                     // look-alike's sprite, so the new array always has the original's length.
                     int n = Math.Min(sprites.Length, set.Original.Length);
-                    Il2CppReferenceArray<Sprite> sets = new(set.Original.Length);
+                    Il2CppReferenceArray<Sprite> icons = new(set.Original.Length);
                     for (int i = 0; i < set.Original.Length; i++)
                     {
                         Sprite original = set.Original[i];
                         if (i >= n || original == null)
                         {
-                            sets[i] = original;
+                            icons[i] = original;
                             continue;
                         }
                         Sprite sprite = sprites[i];
                         sprite.name = SpriteName(original.name);
-                        sets[i] = sprite;
+                        icons[i] = sprite;
                         // The readable copy is made only when the sheet asks for it.
                         texts.Add(new TextSprites.Entry(sprite.name, original.name,
                             () => Sprites.ReadableCopy(sprite)));
                     }
-                    set.Set(sets);
+                    set.Set(icons);
                     if (--left == 0)
                     {
-                        var sizes = new System.Text.StringBuilder();
+                        var cacheKeys = new System.Text.StringBuilder();
                         foreach (string key in names)
                         {
-                            sizes.Append(IconRenderer.CacheKey(key)).Append(';');
+                            cacheKeys.Append(IconRenderer.CacheKey(key)).Append(';');
                         }
                         // The key is a hash of every set's cache key in list order, so the sheet's
                         // key changes whenever any of those cache keys changes.
-                        int textsheet = TextSprites.AddLike(Civ.Name + " Text", texts, StableHash(sizes.ToString()));
-                        Japan.Log(list.Count + " picture sets taken in the game, " + textsheet + " text pictures");
+                        int textPictures = TextSprites.AddLike(Civ.Name + " Text", texts, StableHash(cacheKeys.ToString()));
+                        Japan.Log(list.Count + " picture sets taken in the game, " + textPictures + " text pictures");
                     }
                 });
         }
