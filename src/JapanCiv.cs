@@ -175,12 +175,11 @@ internal static class JapanCiv
                     Relink(copy.gameObject, ragdolls);
                     built[look.Pointer] = copy;
 
-                    BuildingVisual target = copy;
                     // a building without its own model keeps the look-alike's sprites
                     if (HasModel(look))
                     {
                         pictures.Add(new Picture(look.icons, copy.gameObject,
-                            sprites => { target.icons = sprites; }, false));
+                            sprites => { copy.icons = sprites; }, false));
                     }
                 }
                 // registered under the asset's name
@@ -217,8 +216,7 @@ internal static class JapanCiv
                 // types without a model of their own keep the look-alike's sprites
                 if (Japan.ModelMap.ContainsKey(Swapper.Kebab(type.ToString()) + suffix))
                 {
-                    UnitVisual target = copy;
-                    pictures.Add(new Picture(look.icons, copy.gameObject, sprites => { target.icons = sprites; }, true));
+                    pictures.Add(new Picture(look.icons, copy.gameObject, sprites => { copy.icons = sprites; }, true));
                 }
                 Civ.Skins.Unit((int)type, copy);
                 units++;
@@ -290,7 +288,6 @@ internal static class JapanCiv
             Rect r = p.Original[0].rect;
             string name = Japan.CivKey + " " + p.Copy.name;
             names.Add(name);
-            Picture set = p;
             IconRenderer.PlayerColours(name, p.Copy,
                 p.Unit ? IconView.Unit : IconView.Building,
                 Mathf.RoundToInt(r.width), Mathf.RoundToInt(r.height),
@@ -298,11 +295,11 @@ internal static class JapanCiv
                 {
                     // Slots past the rendered count, and slots whose original is null, keep the
                     // look-alike's sprite, so the new array always has the original's length.
-                    int n = Math.Min(sprites.Length, set.Original.Length);
-                    Il2CppReferenceArray<Sprite> icons = new(set.Original.Length);
-                    for (int i = 0; i < set.Original.Length; i++)
+                    int n = Math.Min(sprites.Length, p.Original.Length);
+                    Il2CppReferenceArray<Sprite> icons = new(p.Original.Length);
+                    for (int i = 0; i < p.Original.Length; i++)
                     {
-                        Sprite original = set.Original[i];
+                        Sprite original = p.Original[i];
                         if (i >= n || original == null)
                         {
                             icons[i] = original;
@@ -315,7 +312,7 @@ internal static class JapanCiv
                         texts.Add(new TextSprites.Entry(sprite.name, original.name,
                             () => Sprites.ReadableCopy(sprite)));
                     }
-                    set.Set(icons);
+                    p.Set(icons);
                     if (--left == 0)
                     {
                         var cacheKeys = new System.Text.StringBuilder();
